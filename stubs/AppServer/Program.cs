@@ -40,7 +40,7 @@ namespace AppServer
         private static string Show(object value)
         {
             var items = value as object[];
-            return items == null ? Convert.ToString(value) : "[" + string.Join(", ", items.Select(Show)) + "]";
+            return items == null ? Convert.ToString(value) : "[" + string.Join(", ", items.Select(item => item is string ? "\"" + item + "\"" : Show(item))) + "]";
         }
 
         private static byte[] Packet(params object[] values)
@@ -154,7 +154,7 @@ namespace AppServer
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
             Use("AS_DataRequest", ProviderName, Data);
-            return Packet(Data);
+            return Packet((object)Data);
         }
 
         public object AS_GetProviderNames()
