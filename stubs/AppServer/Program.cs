@@ -87,14 +87,14 @@ namespace AppServer
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
         {
-            Call("Generic", pDataIN);
+            Call("Generic", (object)pDataIN);
             pDataOUT = pDataIN;
             return pDataIN.Length;
         }
 
         public int GenericMethod(object[] pDataIn, out object[] pDataOut, out string pStError)
         {
-            Call("GenericMethod", pDataIn);
+            Call("GenericMethod", (object)pDataIn);
             pDataOut = pDataIn;
             pStError = "";
             return pDataIn.Length;
@@ -102,7 +102,7 @@ namespace AppServer
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Call("EjecutarSQL", pDataIN);
+            Call("EjecutarSQL", (object)pDataIN);
             string sql = Convert.ToString(pDataIN.FirstOrDefault());
             if (sql == "")
             {
@@ -128,13 +128,13 @@ namespace AppServer
 
         public int GenerarRMT(object[] pDataIN)
         {
-            Call("GenerarRMT", pDataIN);
+            Call("GenerarRMT", (object)pDataIN);
             return pDataIN.Length;
         }
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            Call("AsignaEmpresa", pDataIN);
+            Call("AsignaEmpresa", (object)pDataIN);
         }
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
