@@ -48,9 +48,14 @@ namespace AppServer
             return Encoding.UTF8.GetBytes(string.Join("|", values.Select(Show)));
         }
 
-        private void Call(string operation, params object[] args)
+        private static void Log(string operation, params object[] args)
         {
             Console.WriteLine(operation + "(" + string.Join(", ", args.Select(Show)) + ")");
+        }
+
+        private void Call(string operation, params object[] args)
+        {
+            Log(operation, args);
             if (!loggedIn)
             {
                 throw new FaultException("This session has not logged in");
@@ -65,7 +70,7 @@ namespace AppServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Console.WriteLine("ProgramLogin(" + Show(pDataIN) + ")");
+            Log("ProgramLogin", (object)pDataIN);
             string user = Convert.ToString(pDataIN?.FirstOrDefault());
             if (user == "")
             {
@@ -81,7 +86,7 @@ namespace AppServer
 
         public DateTime BuscarFechaServidor()
         {
-            Console.WriteLine("BuscarFechaServidor()");
+            Log("BuscarFechaServidor");
             return DateTime.Now;
         }
 
