@@ -74,6 +74,11 @@ namespace KNmSwiftBD
             // endpoint.
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                // The channel being replaced is aborted, so its session and socket are released.
+                ((IClientChannel)com).Abort();
+            }
             com = new KactusDiscovery.ServiceWrapper<KNmSwiftBD.ServiceReference.IKNmSwiftWCF>(valueA, valueB).Channel;
         }//client
 
@@ -122,20 +127,10 @@ namespace KNmSwiftBD
                     return objReturn;
                 }
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-
-                objReturn = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (objReturn == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return objReturn;
-                }
+                // Not retried: the server may already have applied the delta before the timeout.
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -646,17 +641,10 @@ namespace KNmSwiftBD
 
                 return intResultado;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-
-                Object[] Params = (Object[])pDataIN;
-                Object[] PcObj = null;
-
-                int intResultado = com.EjecutarSQL(Params, out PcObj, out pStError);
-                pDataOUT = PcObj;
-
-                return intResultado;
+                // Not retried: the server may already have run the statement before the timeout.
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

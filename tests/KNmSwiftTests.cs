@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
 using KNmSwiftBD;
+using KNmSwiftBD.ServiceReference;
 using Xunit;
 
 namespace KNmSwiftBD.Tests
@@ -25,6 +26,31 @@ namespace KNmSwiftBD.Tests
         public void Dispose()
         {
             host.Abort();
+        }
+    }
+
+    /// <summary>
+    /// The stand-in, except that the session drops after a statement or an update has run, before
+    /// its answer is sent.
+    /// </summary>
+    public class DroppingService : AppServer.AppService, IKNmSwiftWCF
+    {
+        public static int Runs;
+
+        public new int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
+        {
+            Runs++;
+            int result = base.EjecutarSQL(pDataIN, out pDataOUT, out pStError);
+            OperationContext.Current.Channel.Abort();
+            return result;
+        }
+
+        public new object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+        {
+            Runs++;
+            object result = base.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+            OperationContext.Current.Channel.Abort();
+            return result;
         }
     }
 
@@ -186,11 +212,33 @@ namespace KNmSwiftBD.Tests
             using (KNmSwift swift = LoggedIn())
             {
                 server.Restart();
-                object output;
-                string error;
-                Assert.Equal(0, swift.EjecutarSQL(new object[] { "SELECT 1" }, out output, out error));
-                Assert.Equal("SELECT 1", ((object[])output)[0]);
+                object parameters = DBNull.Value, ownerData = null;
+                int recsOut;
+                Assert.Equal("dspA|SELECT 1|[\"\"]", Text(swift.AS_GetRecords("dspA", 1, out recsOut, 0, "SELECT 1", ref parameters, ref ownerData)));
             }
+        }
+
+        [Fact]
+        public void AStatementOrUpdateWhoseSessionDropsAfterItRanIsNotSentAgain()
+        {
+            var host = new ServiceHost(typeof(DroppingService));
+            host.AddServiceEndpoint(typeof(IKNmSwiftWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:8742/" + ServerFixture.Name);
+            host.Open();
+            using (KNmSwift statement = new KNmSwift())
+            using (KNmSwift update = new KNmSwift())
+            {
+                object output, ownerData = null;
+                string error;
+                int errorCount;
+                statement.Set_Appserver("net.tcp://localhost:8742", ServerFixture.Name);
+                update.Set_Appserver("net.tcp://localhost:8742", ServerFixture.Name);
+                statement.ProgramLogin(new object[] { "admin" }, out output, out error);
+                update.ProgramLogin(new object[] { "admin" }, out output, out error);
+                Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => statement.EjecutarSQL(new object[] { "INSERT INTO T VALUES (1)" }, out output, out error)).Message);
+                Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => update.AS_ApplyUpdates("dspA", "delta", 0, out errorCount, ref ownerData)).Message);
+                Assert.Equal(2, DroppingService.Runs);
+            }
+            host.Abort();
         }
 
         [Fact]
