@@ -63,16 +63,16 @@ namespace KNmSwiftBD.Tests
             this.server = server;
         }
 
-        private static KNmSwift Connect()
+        private static KNmSwift Connect(int port = ServerFixture.Port)
         {
             var swift = new KNmSwift();
-            swift.Set_Appserver("net.tcp://localhost:" + ServerFixture.Port, ServerFixture.Name);
+            swift.Set_Appserver("net.tcp://localhost:" + port, ServerFixture.Name);
             return swift;
         }
 
-        private static KNmSwift LoggedIn()
+        private static KNmSwift LoggedIn(int port = ServerFixture.Port)
         {
-            KNmSwift swift = Connect();
+            KNmSwift swift = Connect(port);
             object output;
             string error;
             Assert.Equal(0, swift.ProgramLogin(new object[] { "admin", "secret" }, out output, out error));
@@ -221,19 +221,13 @@ namespace KNmSwiftBD.Tests
         [Fact]
         public void AStatementOrUpdateWhoseSessionDropsAfterItRanIsNotSentAgain()
         {
-            var host = new ServiceHost(typeof(DroppingService));
-            host.AddServiceEndpoint(typeof(IKNmSwiftWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:8742/" + ServerFixture.Name);
-            host.Open();
-            using (KNmSwift statement = new KNmSwift())
-            using (KNmSwift update = new KNmSwift())
+            ServiceHost host = AppServer.AppService.Open(8742, ServerFixture.Name, typeof(DroppingService));
+            using (KNmSwift statement = LoggedIn(8742))
+            using (KNmSwift update = LoggedIn(8742))
             {
                 object output, ownerData = null;
                 string error;
                 int errorCount;
-                statement.Set_Appserver("net.tcp://localhost:8742", ServerFixture.Name);
-                update.Set_Appserver("net.tcp://localhost:8742", ServerFixture.Name);
-                statement.ProgramLogin(new object[] { "admin" }, out output, out error);
-                update.ProgramLogin(new object[] { "admin" }, out output, out error);
                 Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => statement.EjecutarSQL(new object[] { "INSERT INTO T VALUES (1)" }, out output, out error)).Message);
                 Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => update.AS_ApplyUpdates("dspA", "delta", 0, out errorCount, ref ownerData)).Message);
                 Assert.Equal(2, DroppingService.Runs);

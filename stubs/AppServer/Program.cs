@@ -16,9 +16,9 @@ namespace AppServer
         private bool loggedIn;
         private readonly SortedSet<string> providers = new SortedSet<string>();
 
-        public static ServiceHost Open(int port, string name)
+        public static ServiceHost Open(int port, string name, Type service = null)
         {
-            var host = new ServiceHost(typeof(AppService));
+            var host = new ServiceHost(service ?? typeof(AppService));
             host.AddServiceEndpoint(typeof(IKNmSwiftWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/" + name);
             host.Open();
             return host;
