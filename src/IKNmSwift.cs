@@ -16,7 +16,7 @@ namespace KNmSwiftBD
         /// Must be called first. It fixes the endpoint used for every later call and every
         /// reconnect.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string serverAddress, string serviceName);
 
         //Funciones basica de Login
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);

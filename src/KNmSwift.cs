@@ -37,8 +37,8 @@ namespace KNmSwiftBD
         /// Endpoint arguments kept from Set_Appserver, so InicializaServer can rebuild the channel
         /// with the same values.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_serverAddress;
+        private string g_serviceName;
         /// <summary>
         /// User-facing text sent in place of the exception message for timeouts and for methods
         /// that do not retry.
@@ -54,7 +54,7 @@ namespace KNmSwiftBD
         {
             // The channel is rebuilt before logging in, because the login must travel on the new
             // session. Reversing the order would log in on the failed channel.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_serverAddress, g_serviceName);
 
             // Reuses the login data stored by the last ProgramLogin call. A return of 1 is a
             // failed login. A communication or timeout failure during this login returns 0 and is
@@ -68,18 +68,18 @@ namespace KNmSwiftBD
 
         //****************************************************************************************************
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string serverAddress, string serviceName)
         {
             // Stored before the channel is built, so a later reconnect always uses the most recent
             // endpoint.
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_serverAddress = serverAddress;
+            g_serviceName = serviceName;
             if (com != null)
             {
                 // The channel being replaced is aborted, so its session and socket are released.
                 ((IClientChannel)com).Abort();
             }
-            com = new KactusDiscovery.ServiceWrapper<KNmSwiftBD.ServiceReference.IKNmSwiftWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<KNmSwiftBD.ServiceReference.IKNmSwiftWCF>(serverAddress, serviceName).Channel;
         }//client
 
         //****************************************************************************************************

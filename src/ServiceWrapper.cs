@@ -3,14 +3,14 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens the channel of contract T to the application server: valueA is the server's base
-    /// address (net.tcp://host:port) and valueB the name of the service there.
+    /// Opens the channel of contract T to the service serviceName at the application server's base
+    /// address serverAddress (net.tcp://host:port).
     /// </summary>
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string serverAddress, string serviceName)
         {
-            Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(valueA + "/" + valueB)).CreateChannel();
+            Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(serverAddress + "/" + serviceName)).CreateChannel();
         }
 
         public T Channel { get; private set; }
