@@ -215,8 +215,6 @@ namespace KNmSwiftBD
         public object AS_DataRequest(string ProviderName, object Data)
         {
 
-            object objReturn = null;
-
             object[] Params;
             // Anything other than DBNull is cast to object[]. The cast happens outside the try, so
             // a wrong type reaches the caller as InvalidCastException, not as a COMException.
@@ -243,9 +241,7 @@ namespace KNmSwiftBD
             {
                 InicializaServer();
 
-                objReturn = com.AS_DataRequest(ProviderName, Params);
-
-                return objReturn;
+                return com.AS_DataRequest(ProviderName, Params);
             }
             catch (TimeoutException e)
             {
@@ -260,8 +256,6 @@ namespace KNmSwiftBD
 
         public object AS_GetProviderNames()
         {
-            object objReturn = null;
-
             try
             {
                 return com.AS_GetProviderNames();
@@ -276,9 +270,7 @@ namespace KNmSwiftBD
                 // caller.
                 InicializaServer();
 
-                objReturn = com.AS_GetProviderNames();
-
-                return objReturn;
+                return com.AS_GetProviderNames();
             }
             catch (TimeoutException e)
             {
@@ -292,8 +284,6 @@ namespace KNmSwiftBD
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
-            object objReturn = null;
-
             try
             {
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -306,9 +296,7 @@ namespace KNmSwiftBD
             {
                 InicializaServer();
 
-                objReturn = com.AS_GetParams(ProviderName, ref OwnerData);
-
-                return objReturn;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException e)
             {
@@ -322,8 +310,6 @@ namespace KNmSwiftBD
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
-            object objReturn = null;
-
             try
             {
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -336,9 +322,7 @@ namespace KNmSwiftBD
             {
                 InicializaServer();
 
-                objReturn = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-
-                return objReturn;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException e)
             {
@@ -561,8 +545,7 @@ namespace KNmSwiftBD
             try
             {
                 Object[] Params = (Object[])pDataIN;
-                int intGenerado = com.GenerarRMT(Params);
-                return intGenerado;
+                return com.GenerarRMT(Params);
             }
             catch (FaultException e)
             {
