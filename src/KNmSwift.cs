@@ -158,7 +158,7 @@ namespace KNmSwiftBD
             }
 
             object[] ParamsConvert;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 ParamsConvert = (Object[])Params;
             }
