@@ -158,7 +158,7 @@ namespace AppServer
 
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
-            Use("AS_DataRequest", ProviderName, Data);
+            Use("AS_DataRequest", ProviderName, (object)Data);
             return Packet((object)Data);
         }
 
